@@ -1,0 +1,32 @@
+// 서버 -> 클라이언트 패킷 번호
+public enum ENetCommand : ushort
+{
+	S_C_JOIN_RESULT = 2,
+	S_C_LOGIN_RESULT = 3,
+	S_C_TCPCLOSE = 4,
+	S_C_USER_INFO = 5,
+	S_C_REWARD_HEART = 6,
+	S_C_REWARD_COIN = 7,
+	S_C_PONG = 8,
+	S_C_REQ_TIME = 9,
+	S_C_RANKCAL_ACK1 = 23,
+	S_C_RANKCAL_ACK2 = 24,
+	S_C_NOTICE = 25,
+	S_C_PRESENT = 26,
+	S_C_CONTACT = 27,
+	S_C_RT_HCHECK = 29,
+	S_C_RT_CCHECK = 31,
+	S_C_DOWNLOAD_ACK = 33,
+	S_C_DATA_DOWNLOAD_ACK = 34,
+	S_C_PAYMENT_INFO = 38,
+	S_C_REQ_WEEK_RANK = 39,
+}
+
+// 클라이언트 -> 서버 요청 번호
+public enum ePlayerToken : ushort
+{
+	mPACKET_JOIN_C2S = 2,
+	mPACKET_LOGIN_C2S = 3,
+	mPACKET_PRESENT_LIST_C2S = 26,
+	mPACKET_PRESENT_DELETE_C2S = 32,
+}
