@@ -87,12 +87,13 @@ public static class Program
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => CloseAll();
 		new Thread(() =>
 		{
+			// The end of input (a server started in the background) keeps it running; quit or Ctrl-C stops it.
 			string line;
-			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+			while ((line = Console.ReadLine()) != null)
 			{
 				if (line.Trim() == "close") { CloseAll(); Console.WriteLine("closed"); }
+				if (line.Trim() == "quit") stop.Set();
 			}
-			stop.Set();
 		}) { IsBackground = true }.Start();
 		Task.Run(async () =>
 		{

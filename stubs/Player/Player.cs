@@ -54,7 +54,7 @@ public static partial class Player
             case "": break;
             case "wait":
                 int frames = (int)Math.Round(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture) / FrameTime);
-                for (int i = 0; i < frames && !Engine.quitting; i++) { Engine.Frame(FrameTime); Thread.Sleep(3); }
+                for (int i = 0; i < frames && !Engine.quitting; i++) { Engine.Frame(FrameTime); Thread.Sleep(4); }
                 break;
             case "tap":
                 var button = Find(rest)?.GetComponent<Button>();
@@ -114,7 +114,7 @@ public static partial class Player
             if (what != null) o.Append(PathOf(g)).Append(": ").AppendLine(what);
         }
         foreach (var label in Engine.guiLabels) o.Append("gui: ").AppendLine(label);
-        Debug.Log(o.ToString().TrimEnd());
+        Debug.Log(o.Append("(end)").ToString());
     }
 
     static MatchContainer Board()

@@ -62,7 +62,7 @@ public static partial class Player
         esc.oMainOff = GameObject.Find(main);
     }
 
-    static void AddScenes()
+    public static void AddScenes()
     {
         Engine.AddScene("MiniGame", MiniGame);
         Engine.AddScene("MiniGame0", Login);

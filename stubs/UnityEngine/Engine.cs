@@ -216,7 +216,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             bool outer = s_PendingAwake == null;
             if (outer) s_PendingAwake = new List<MonoBehaviour>();
-            ((GameObject)map.GetValueOrDefault(src, CloneTree(src, map))).name = src.name + "(Clone)";
+            CloneTree(src, map).name = src.name + "(Clone)";
             foreach (var o in map.Values)
                 if (o is Component c && !(c is Transform)) Repoint(c, map);
             if (outer) RunPendingAwake();
