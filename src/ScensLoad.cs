@@ -33,7 +33,7 @@ public class ScensLoad : MonoBehaviour
     protected string[] TextKor = new string[5];
     protected string[] TextChi = new string[5];
     /// <summary>
-    /// English has seven entries, but the formatters read only indexes 0 to 5.
+    /// English has seven entries; group i takes entry i + 1, so the lowest group gets the empty last one.
     /// </summary>
     protected string[] TextEn = new string[7];
 
@@ -254,8 +254,8 @@ public class ScensLoad : MonoBehaviour
 
             default:    // 영어
                 // Six base-1000 groups cover values below 10^18; higher digits are not shown.
-                // Example: 1234567 gives 1, 234 and 567 at indexes 3 to 5, each followed by TextEn
-                // at the same index; after two groups the text has six characters, so the third is
+                // Example: 1234567 gives 1, 234 and 567 at indexes 3 to 5, followed by TextEn 4 to 6
+                // (M, K, none); after two groups the text has six characters, so the third is
                 // still appended.
                 MoneyStep = 1000;
                 for (i = 0; i < 6; i++)
@@ -269,7 +269,7 @@ public class ScensLoad : MonoBehaviour
                     if (iNumber[i] != 0)
                     {
                         MoneyString += iNumber[i].ToString();
-                        MoneyString += this.TextEn[i];
+                        MoneyString += this.TextEn[i + 1];
 
                         if (MoneyString.Length >= MoneyStrLimit)
                         {
@@ -355,7 +355,7 @@ public class ScensLoad : MonoBehaviour
                     if (iNumber[i] != 0)
                     {
                         MoneyString += iNumber[i].ToString();
-                        MoneyString += this.TextEn[i];
+                        MoneyString += this.TextEn[i + 1];
                         if (MoneyString.Length >= MoneyStrLimit)
                         {
                             return MoneyString;
@@ -444,7 +444,7 @@ public class ScensLoad : MonoBehaviour
                     if (iNumber[i] != 0)
                     {
                         MoneyString += iNumber[i].ToString();
-                        MoneyString += this.FTextEn[i];
+                        MoneyString += this.FTextEn[i + 1];
 
                         if (MoneyString.Length >= MoneyStrLimit)
                         {
