@@ -33,7 +33,8 @@ public class ScensLoad : MonoBehaviour
     protected string[] TextKor = new string[5];
     protected string[] TextChi = new string[5];
     /// <summary>
-    /// English has seven entries; group i takes entry i + 1, so the lowest group gets the empty last one.
+    /// English has seven entries; entry 2 is not used, so groups 0 and 1 take entries 0 and 1 and group i
+    /// from 2 on takes entry i + 1.
     /// </summary>
     protected string[] TextEn = new string[7];
 
@@ -269,7 +270,7 @@ public class ScensLoad : MonoBehaviour
                     if (iNumber[i] != 0)
                     {
                         MoneyString += iNumber[i].ToString();
-                        MoneyString += this.TextEn[i + 1];
+                        MoneyString += this.TextEn[i < 2 ? i : i + 1];
 
                         if (MoneyString.Length >= MoneyStrLimit)
                         {
@@ -355,7 +356,7 @@ public class ScensLoad : MonoBehaviour
                     if (iNumber[i] != 0)
                     {
                         MoneyString += iNumber[i].ToString();
-                        MoneyString += this.TextEn[i + 1];
+                        MoneyString += this.TextEn[i < 2 ? i : i + 1];
                         if (MoneyString.Length >= MoneyStrLimit)
                         {
                             return MoneyString;
@@ -444,7 +445,7 @@ public class ScensLoad : MonoBehaviour
                     if (iNumber[i] != 0)
                     {
                         MoneyString += iNumber[i].ToString();
-                        MoneyString += this.FTextEn[i + 1];
+                        MoneyString += this.FTextEn[i < 2 ? i : i + 1];
 
                         if (MoneyString.Length >= MoneyStrLimit)
                         {

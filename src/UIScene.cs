@@ -246,6 +246,7 @@ public class UIScene : MonoBehaviour {
 		if(pNetManager.m_iGameOverCount == 1)
 		{
 			pNetManager.m_iGameOverCount=0;
+			Time.timeScale = 1f;
 		
 			pScensLoad.GameEnd();
 			

@@ -28,7 +28,7 @@ public static partial class Player
     // Settings come as --name value arguments or as GAME_NAME environment variables.
     static string Setting(string[] args, string name, string fallback)
     {
-        int i = Array.IndexOf(args, "--" + name);
+        int i = Array.LastIndexOf(args, "--" + name);
         if (i >= 0 && i + 1 < args.Length) return args[i + 1];
         return Environment.GetEnvironmentVariable("GAME_" + name.ToUpperInvariant()) ?? fallback;
     }
