@@ -107,8 +107,8 @@ public class WebSocketUnity
 				if (r.MessageType == WebSocketMessageType.Close)
 				{
 					string reason = r.CloseStatusDescription ?? string.Empty;
-					try { await ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None); } catch (Exception) { }
 					Post(() => m_Delegate.OnWebSocketUnityClose(reason));
+					try { await ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None); } catch (Exception) { }
 					return;
 				}
 				ms.Write(buf, 0, r.Count);
