@@ -1,5 +1,4 @@
-// Stand-in for the Tnk ad plug-in (TnkAd.Plugin): shows no ads, logs each call and keeps it in calls.
-using System.Collections.Generic;
+// Stand-in for the Tnk ad plug-in (TnkAd.Plugin): shows no ads and logs each call.
 using UnityEngine;
 
 namespace TnkAd
@@ -9,11 +8,8 @@ namespace TnkAd
         static Plugin inst;
         public static Plugin Instance { get { if (inst == null) inst = new Plugin(); return inst; } }
 
-        public static List<string> calls = new List<string>();
-
         static void Log(string call)
         {
-            calls.Add(call);
             Debug.Log("TnkAd " + call);
         }
 
