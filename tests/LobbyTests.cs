@@ -121,6 +121,7 @@ public class LobbyTests
             Assert.Contains("Audio one-shot click", on);
             Assert.Contains("SoundInfo/SoundOn: image", on);
             Assert.DoesNotContain("SoundOff", on);
+            Assert.Contains("Audio one-shot click volume 1", a.Run("tap Restore"));   // Sound_Manager turned the listener up
         }
         Assert.Contains("SOUND_INFO=1", Prefs(data));
 

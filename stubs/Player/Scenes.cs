@@ -87,6 +87,7 @@ public static partial class Player
         net.m_Contact = new NOTICE_INFO1[20];
         for (int i = 0; i < 20; i++) { net.m_Notice[i] = new NOTICE_INFO(); net.m_Present[i] = new NOTICE_INFO(); net.m_Contact[i] = new NOTICE_INFO1(); }
         net.m_iTime = new int[2];
+        net.gameObject.AddComponent<Sound_Manager>();   // on the kept object, so the volume follows in every scene
         Add<ScensLoad>("ScensLoad");
 
         var connect = Add<Connect>("Connect");
@@ -95,7 +96,6 @@ public static partial class Player
         connect.oConnectOn = Obj("RetryPanel", connect.transform);
         Btn("Retry", connect.oConnectOn.transform, connect.oConnectStart);
         Add<TapjoyUnityInit>("TapjoyUnityInit");
-        Add<Sound_Manager>("Sound_Manager");
     }
 
     static void Login()
