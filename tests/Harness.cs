@@ -111,6 +111,21 @@ public sealed class Proc : IDisposable
         return WaitFor("(end)");
     }
 
+    // Runs the commands, then "wait 1" until a show contains text (a few tries); returns the last part.
+    public string Until(string text, params string[] lines)
+    {
+        string o = Run(lines);
+        for (int i = 0; i < 10 && !o.Contains(text); i++) o = Run("wait 1");
+        return o;
+    }
+
+    // From the start: waits for the login scene, logs in and returns the output up to the lobby's show.
+    public string Login(string id, string password)
+    {
+        Until("scenes: MiniGame0", "wait 4");
+        return Until("scenes: MiniGame1", "type ID " + id, "type Password " + password, "tap Login", "wait 2");
+    }
+
     public void Dispose()
     {
         try { if (!m_Process.HasExited) m_Process.Kill(true); } catch (InvalidOperationException) { }

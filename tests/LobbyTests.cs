@@ -10,26 +10,18 @@ public class LobbyTests
 {
     static readonly string NL = Environment.NewLine;
 
-    // Runs the commands, then "wait 1" until a show contains text (a few tries); returns the last part.
-    static string Until(Proc p, string text, params string[] cmds)
-    {
-        string o = p.Run(cmds);
-        for (int i = 0; i < 10 && !o.Contains(text); i++) o = p.Run("wait 1");
-        return o;
-    }
-
     static Proc LoginScene(int port, string data = null)
     {
         var p = Proc.Player(port, data);
-        Until(p, "scenes: MiniGame0", "wait 4");
+        p.Until("scenes: MiniGame0", "wait 4");
         return p;
     }
 
     // A Player logged in as id; lobby is the lobby's show.
     static Proc LoggedIn(int port, out string lobby, string data = null, string id = "test1", string pw = "1111")
     {
-        var p = LoginScene(port, data);
-        lobby = Until(p, "scenes: MiniGame1", "type ID " + id, "type Password " + pw, "tap Login", "wait 2");
+        var p = Proc.Player(port, data);
+        lobby = p.Login(id, pw);
         Assert.Contains("scenes: MiniGame1", lobby);
         return p;
     }
@@ -50,18 +42,18 @@ public class LobbyTests
         using var server = Proc.Server(port);
         using var p = LoginScene(port);
         Assert.Contains("MessageText: \"이미 사용중인 아이디입니다.\"",
-            Until(p, "MessageText", "type ID test1", "type Password pw", "type NickName Zed", "tap Join", "wait 0.3"));
+            p.Until("MessageText", "type ID test1", "type Password pw", "type NickName Zed", "tap Join", "wait 0.3"));
         Assert.Contains("MessageText: \"이미 사용중인 닉네임 입니다\"",
-            Until(p, "닉네임", "tap MessageOk", "type ID newbie", "type NickName Alpha", "tap Join", "wait 0.3"));
+            p.Until("닉네임", "tap MessageOk", "type ID newbie", "type NickName Alpha", "tap Join", "wait 0.3"));
         Assert.Contains("MessageText: \"가입 실패습니다\"",
-            Until(p, "가입 실패", "tap MessageOk", "type ID", "type NickName Zed", "tap Join", "wait 0.3"));
+            p.Until("가입 실패", "tap MessageOk", "type ID", "type NickName Zed", "tap Join", "wait 0.3"));
         // A fresh join: no message (the OK button hid the last one).
-        string joined = Until(p, "Ret ::1", "tap MessageOk", "type ID newbie", "tap Join", "wait 0.3");
+        string joined = p.Until("Ret ::1", "tap MessageOk", "type ID newbie", "tap Join", "wait 0.3");
         Assert.DoesNotContain("MessageText", joined);
         Assert.Contains("MessageText: \"더 이상 아이디를 만들 수 없습니다.\"",
-            Until(p, "MessageText", "type ID other", "type NickName Yankee", "tap Join", "wait 0.3"));
+            p.Until("MessageText", "type ID other", "type NickName Yankee", "tap Join", "wait 0.3"));
         // The new account logs in.
-        Until(p, "scenes: MiniGame1", "tap MessageOk", "type ID newbie", "type Password pw", "tap Login", "wait 2");
+        p.Until("scenes: MiniGame1", "tap MessageOk", "type ID newbie", "type Password pw", "tap Login", "wait 2");
         Assert.Contains("TnkAd setUserName newbie", p.Output);
         Assert.Contains("recv 23 from newbie", server.WaitFor("recv 23 from newbie"));
     }
@@ -75,10 +67,10 @@ public class LobbyTests
         using var server = Proc.Server(port);
         using var p = LoginScene(port, data);
         Assert.Contains("MessageText: \"아이디 또는 비밀번호가" + NL + " 일치하지 않습니다.\"",
-            Until(p, "MessageText", "type ID test1", "type Password 9999", "tap Login", "wait 0.3"));
+            p.Until("MessageText", "type ID test1", "type Password 9999", "tap Login", "wait 0.3"));
         Assert.Contains("LoginType=0", Prefs(data));
 
-        string lobby = Until(p, "scenes: MiniGame1", "tap MessageOk", "type Password 1111", "tap Login", "wait 2");
+        string lobby = p.Until("scenes: MiniGame1", "tap MessageOk", "type Password 1111", "tap Login", "wait 2");
         Assert.Contains("GameMain/Heart: \"5\"", lobby);
         Assert.Contains("GameMain/Coin: \"10\"", lobby);
         // The local high score (50000) beats the server's (12000): shown and sent with 20.
@@ -225,7 +217,7 @@ public class LobbyTests
         // Three more lobby visits, each after a game given up twice: the interstitial on visits 2 and 4.
         for (int visit = 2; visit <= 4; visit++)
         {
-            Until(p, "scenes: MiniGame1", "tap Start", "wait 0.2", "tap GiveUp", "tap GiveUp", "wait 0.5");
+            p.Until("scenes: MiniGame1", "tap Start", "wait 0.2", "tap GiveUp", "tap GiveUp", "wait 0.5");
             Assert.Equal(visit, Count(p.Output, "TnkAd setUserName test1"));
             Assert.Equal(visit / 2, Count(p.Output, "TnkAd showInterstitialAd"));
         }
@@ -243,7 +235,7 @@ public class LobbyTests
         // A lost connection loads MiniGame (and its TapjoyUnityInit) a second time.
         server.Send("close");
         server.WaitFor("closed");
-        Until(p, "scenes: MiniGame0", "wait 1");
+        p.Until("scenes: MiniGame0", "wait 1");
         var lines = p.Output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("Tapjoy ")).ToArray();
         Assert.Equal(new[]
         {

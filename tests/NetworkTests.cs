@@ -12,11 +12,6 @@ public class NetworkTests
 {
 	const string GiftFolder = "/storage/emulated/0/DCIM/RankingGame/";
 
-	static string Login(Proc p, string id, string password)
-	{
-		return p.Run("wait 4", "type ID " + id, "type Password " + password, "tap Login", "wait 2");
-	}
-
 	// The show lines below PATH, without the part up to PATH, joined by " | ".
 	static string Rows(string show, string path)
 	{
@@ -68,7 +63,7 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port);
 		using var p = Proc.Player(port);
-		string show = Login(p, "test1", "1111");
+		string show = p.Login("test1", "1111");
 		Assert.Equal("Medal1: image | Rank: \"\" | NickName: \"Bravo\" | Score: \"50,000\" | Medal2: image | Rank: \"\" | NickName: \"Alpha\" | Score: \"30,000\" | "
 			+ "Medal3: image | Rank: \"\" | NickName: \"Delta\" | Score: \"20,000\" | Rank: \"4\" | NickName: \"Echo\" | Score: \"10,000\"", Rows(show, "Ranking1/CItem(Clone)/"));
 		Assert.Equal("Medal1: image | Rank: \"\" | NickName: \"Bravo\" | Score: \"25,000\" | Medal2: image | Rank: \"\" | NickName: \"Alpha\" | Score: \"12,000\" | "
@@ -83,7 +78,7 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port);
 		using var p = Proc.Player(port);
-		string show = Login(p, "test1", "1111");
+		string show = p.Login("test1", "1111");
 		Assert.Equal("Title: \"서버 점검 안내\" | Time: \"2017-10-01\" | More: [button] | Title: \"주간 랭킹 보상\" | Time: \"2017-10-03\" | More: [button]",
 			Rows(show, "/Notices/CPop(Clone)/"));
 		show = p.Run("tap Notices/CPop(Clone)/More");
@@ -100,7 +95,7 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port);
 		using var p = Proc.Player(port);
-		string rows = Rows(Login(p, "test1", "1111"), "PresentList/Present(Clone)/");
+		string rows = Rows(p.Login("test1", "1111"), "PresentList/Present(Clone)/");
 		foreach (string icon in new[] { "Diamond", "Note", "Gold", "TreasureBox" }) Assert.Contains(icon + ": image | Receive: [button]", rows);
 		Assert.Contains("Text: \"기프트 카드\" | Time: \"2017-10-05\" | GiftCard: image | Open: [button]", rows);
 
@@ -121,7 +116,7 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port);
 		using var p = Proc.Player(port);
-		Login(p, "test1", "1111");
+		p.Login("test1", "1111");
 		string show = p.Run("tap Open");
 		Assert.Contains("GiftCardPanel/GiftCardTime: \"2017-10-05\"\nGiftCard/GiftCardPanel/Download: [button]\nGiftCard/GiftCardPanel/DownloadGauge: image fill 0.00", show);
 		Assert.DoesNotContain("SaveOk", show);
@@ -155,7 +150,7 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port);
 		using var p = Proc.Player(port);
-		string show = Login(p, "test1", "1111");
+		string show = p.Login("test1", "1111");
 		Assert.Equal("Title: \"하트 문의\" | Time: \"2017-09-20\" | AnswerMore: [button] | Title: \"결제 문의\" | Time: \"2017-09-28\" | QuestionMore: [button]",
 			Rows(show, "ContactList/Contact(Clone)/"));
 		Assert.Equal(2, Count(Rows(show, "InquiryNotices/CPop(Clone)/"), "More: [button]"));
@@ -173,7 +168,7 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port);
 		using var p = Proc.Player(port);
-		Login(p, "test2", "2222");
+		p.Login("test2", "2222");
 		Assert.Matches("GameMain/HeartTime: \"19:5\\d\"", p.Run("wait 4"));
 		Assert.Matches("GameMain/HeartTime: \"19:[34]\\d\"", p.Run("wait 13"));
 		for (int i = 0; i < 3; i++) server.WaitFor("recv 9 from");
@@ -187,7 +182,7 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port);
 		using var p = Proc.Player(port);
-		Assert.Contains("scenes: MiniGame1", Login(p, "test1", "1111"));
+		Assert.Contains("scenes: MiniGame1", p.Login("test1", "1111"));
 		server.Send("close");
 		server.WaitFor("closed");
 		string show = "";
@@ -241,11 +236,11 @@ public class NetworkTests
 		string data = Proc.NewDataFolder();
 		File.WriteAllLines(Path.Combine(data, "PlayerPrefs.txt"), new[] { "RankingNumber5=1", "HighScore5=26000" });
 		using (var echo = Proc.Player(port, data))
-			Assert.Contains("Ranking2/MyRank: \"1등\"", Login(echo, "test5", "5555"));
+			Assert.Contains("Ranking2/MyRank: \"1등\"", echo.Login("test5", "5555"));
 		server.WaitFor("recv 20 from test5");
 
 		using var p = Proc.Player(port);
-		string show = Login(p, "test1", "1111");
+		string show = p.Login("test1", "1111");
 		Assert.Equal("\"Echo\" \"26,000\" \"Bravo\" \"25,000\" \"Alpha\" \"12,000\" \"Delta\" \"8,000\"",
 			string.Join(" ", Regex.Matches(Rows(show, "Ranking2/CItem(Clone)/"), "(NickName|Score): (\"[^\"]*\")").Select(m => m.Groups[2].Value)));
 		Assert.Contains("Ranking2/MyRank: \"3등\"", show);

@@ -117,10 +117,18 @@ public static partial class Player
         Debug.Log(o.Append("(end)").ToString());
     }
 
-    static MatchContainer Board()
+    static MatchContainer Container()
     {
         var mc = Engine.objects.Select(g => g.GetComponent<MatchContainer>()).FirstOrDefault(c => c != null);
-        if (mc == null || mc.blocks == null) { Debug.Log("no board"); return null; }
+        if (mc != null && mc.blocks != null) return mc;
+        Debug.Log("no board");
+        return null;
+    }
+
+    static void Board()
+    {
+        var mc = Container();
+        if (mc == null) return;
         var o = new StringBuilder("board");
         for (int r = 0; r < mc.rowSize; r++)
         {
@@ -134,13 +142,13 @@ public static partial class Player
             }
         }
         Debug.Log(o.ToString());
-        return mc;
     }
 
     static void Drag(string[] a)
     {
-        var mc = Engine.objects.Select(g => g.GetComponent<MatchContainer>()).FirstOrDefault(c => c != null);
-        if (mc == null || a.Length < 3) { Debug.Log("no board"); return; }
+        if (a.Length < 3) { Debug.Log("no board"); return; }
+        var mc = Container();
+        if (mc == null) return;
         var block = mc.blocks[int.Parse(a[0]), int.Parse(a[1])];
         Vector2 delta = a[2] == "up" ? new Vector2(0, 1) : a[2] == "down" ? new Vector2(0, -1)
             : a[2] == "left" ? new Vector2(-1, 0) : new Vector2(1, 0);

@@ -21,7 +21,7 @@ namespace UnityEngine
         static List<KeyValuePair<string, bool>> s_PendingLoads = new List<KeyValuePair<string, bool>>();
         static List<MonoBehaviour> s_PendingAwake;
         internal static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
-        static Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        static Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 
         public static int frameCount;
         public static bool quitting;
@@ -75,8 +75,9 @@ namespace UnityEngine
                     Call(b, inv.m_Method);
                 }
             }
+            // Only started behaviours get OnGUI, and Start runs only above, so the frame's list holds them all.
             guiLabels.Clear();
-            foreach (var b in Behaviours())
+            foreach (var b in list)
                 if (b.m_Started && Runs(b)) Call(b, "OnGUI");
 
             // End of frame.
@@ -147,7 +148,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.FullName + ":" + name;
+            var key = (type, name);
             if (s_Methods.TryGetValue(key, out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
