@@ -77,7 +77,8 @@ public sealed class Proc : IDisposable
     }
 
     public string Output { get { lock (m_Out) return m_Out.ToString(); } }
-    public bool HasExited { get { return m_Process.WaitForExit(5000); } }
+    // After the exit, the parameterless wait lets the last printed lines reach Output.
+    public bool HasExited { get { bool exited = m_Process.WaitForExit(5000); if (exited) m_Process.WaitForExit(); return exited; } }
 
     public void Send(params string[] lines)
     {

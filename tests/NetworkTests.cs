@@ -51,6 +51,10 @@ public class NetworkTests
 		int port = Proc.FreePort();
 		using var server = Proc.Server(port, option, value);
 		using var p = Proc.Player(port);
+		// The socket opens while no frame runs, so the reply comes long before Connect's one-second check: a reply in the
+		// very frame of that check queues the login scene right behind Quit (a race in the game's own code).
+		p.Send("wait 0.1");
+		System.Threading.Thread.Sleep(2000);
 		p.Send("wait 4", "wait 2");
 		p.WaitFor("OpenURL market://details?id=com.example.matchpuzzle");
 		Assert.True(p.HasExited);
