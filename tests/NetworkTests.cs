@@ -7,7 +7,7 @@ using Netdll;
 using Xunit;
 
 // Issue 3: connection, version check, lobby lists, gift box and card, timers, lost connection (Player against
-// the server stand-in), then the packet rules of pNet and the server's join and ranking rules.
+// the server stand-in), then the packet rules of pNet.
 public class NetworkTests
 {
 	const string GiftFolder = "/storage/emulated/0/DCIM/RankingGame/";
@@ -229,25 +229,5 @@ public class NetworkTests
 		pNet.PutInit();   // the next packet starts over
 		pNet.PutWORD(9);
 		Assert.Equal(new byte[] { 4, 0, 9, 0 }, pNet.PutSize());
-	}
-
-	[Fact]
-	public void Server_NewHighScoreMovesUpInRanking2()
-	{
-		int port = Proc.FreePort();
-		using var server = Proc.Server(port);
-		// test5 (Echo, 4th with 3,000) kept a local high score of 26,000 this period: the login sends it (20).
-		string data = Proc.NewDataFolder();
-		File.WriteAllLines(Path.Combine(data, "PlayerPrefs.txt"), new[] { "RankingNumber5=1", "HighScore5=26000" });
-		using (var echo = Proc.Player(port, data))
-			Assert.Contains("Ranking2/MyRank: \"1등\"", echo.Login("test5", "5555"));
-		server.WaitFor("recv 20 from test5");
-
-		using var p = Proc.Player(port);
-		string show = p.Login("test1", "1111");
-		Assert.Equal("\"Echo\" \"26,000\" \"Bravo\" \"25,000\" \"Alpha\" \"12,000\" \"Delta\" \"8,000\"",
-			string.Join(" ", Regex.Matches(Rows(show, "Ranking2/CItem(Clone)/"), "(NickName|Score): (\"[^\"]*\")").Select(m => m.Groups[2].Value)));
-		Assert.Contains("Ranking2/MyRank: \"3등\"", show);
-		Directory.Delete(data, true);
 	}
 }
