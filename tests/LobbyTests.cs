@@ -262,8 +262,8 @@ public class LobbyTests
         Assert.DoesNotContain("UIReady", later);
     }
 
-    // Before login (LoginType 0) the back key ends the game through MessageBox.GameEnd; in the lobby LoginMain
-    // is gone, so it ends the same way (SceneEscape's prompt is switched on in that same last frame).
+    // Before login (LoginType 0) the back key ends the game through MessageBox.GameEnd; right after login it opens
+    // LoginMain's exit prompt (also SceneEscape's): No goes back to the lobby, Yes ends the game.
     [Fact]
     public void Job20_BackKey()
     {
@@ -277,7 +277,13 @@ public class LobbyTests
             Assert.Contains("Tapjoy OnSceneUnloaded MiniGame0" + NL + "Tapjoy OnSceneLoaded Quit", p.Output);
         }
         using var q = LoggedIn(port, out _);
-        q.Send("key Escape", "wait 0.2");
+        string prompt = q.Run("key Escape", "wait 0.2");
+        Assert.Contains("LoginMain/ExitPrompt/ExitYes: [button]", prompt);
+        Assert.DoesNotContain("LobbyMenu/", prompt);
+        string lobby = q.Run("tap ExitNo");
+        Assert.DoesNotContain("ExitPrompt", lobby);
+        Assert.Contains("LobbyMenu/GameMain/Start: [button]", lobby);
+        q.Send("key Escape", "wait 0.2", "tap ExitYes", "wait 0.2");
         q.WaitFor("Application.Quit");
         Assert.True(q.HasExited);
         Assert.Contains("Tapjoy OnSceneUnloaded MiniGame1" + NL + "Tapjoy OnSceneLoaded Quit", q.Output);

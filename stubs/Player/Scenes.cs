@@ -55,11 +55,20 @@ public static partial class Player
         return box;
     }
 
-    static void AddSceneEscape(string main)
+    static void AddSceneEscape(string main, GameObject prompt = null)
     {
         var esc = Add<SceneEscape>("SceneEscape");
-        esc.oMainOn = Obj("EscapePrompt", esc.transform, false);
+        esc.oMainOn = prompt != null ? prompt : Obj("EscapePrompt", esc.transform, false);
         esc.oMainOff = GameObject.Find(main);
+    }
+
+    // LoginMain's exit prompt, its oMenu[0]; returns the ExitNo button.
+    static Button AddExitPrompt(LoginMain login)
+    {
+        var exit = Obj("ExitPrompt", login.transform);
+        Btn("ExitYes", exit.transform, login.Butten_ExitYes);
+        login.oMenu = new[] { exit };
+        return Btn("ExitNo", exit.transform, login.Butten_ExitNo);
     }
 
     public static void AddScenes()
@@ -107,10 +116,7 @@ public static partial class Player
         login.m_NickNameInput = Add<InputField>("NickName", main);
         Btn("Login", main, login.Butten_Login);
         Btn("Join", main, login.Butten_Join);
-        var exit = Obj("ExitPrompt", login.transform);
-        Btn("ExitYes", exit.transform, login.Butten_ExitYes);
-        Btn("ExitNo", exit.transform, login.Butten_ExitNo);
-        login.oMenu = new[] { exit };
+        AddExitPrompt(login);
         AddMessageBox();
         AddSceneEscape("LoginMenu");
     }
@@ -225,7 +231,10 @@ public static partial class Player
         click(Btn("AdList", ad.transform, ad.popupAdList));
         click(Btn("Video", ad.transform, ad.video));
 
-        AddSceneEscape("LobbyMenu");
+        // After login the back key opens LoginMain's exit prompt, which is also SceneEscape's; No shows the lobby again.
+        var login = Add<LoginMain>("LoginMain");
+        AddExitPrompt(login).onClick.AddListener(() => menu.gameObject.SetActive(true));
+        AddSceneEscape("LobbyMenu", login.oMenu[0]);
         AddMessageBox();
         Add<DebugTest>("DebugTest").m_Text = Label("DebugText", null);
     }
