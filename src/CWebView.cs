@@ -35,10 +35,12 @@ public class CWebView : MonoBehaviour {
 
 	//========================
 	public void WebViewCreate() {
+		if (_webView == null) Start();
 		SetInsetsClicked();
 	}
 
 	public void ShowOrHide(bool flag){
+		if (_webView == null) Start();	// closed by the user: built again
 		if (flag) {
 			_webView.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
 		}else{
@@ -54,6 +56,7 @@ public class CWebView : MonoBehaviour {
 	public int transitionEdge { get; set; }
 	
 	public void ShowClicked() {
+		if (_webView == null) Start();
 		if (_webViewReady) {
 			_webView.Show(fade, (UniWebViewTransitionEdge)transitionEdge, 0.01f, () => {
 				// Action when web view shows.
@@ -116,6 +119,7 @@ public class CWebView : MonoBehaviour {
 	
 	private void OnLoadComplete(UniWebView webView, bool success, string errorMessage) {
 		if (success) {
+			_webViewReady = true;
 			// Shows on every successful load, including reloads triggered by ShowClicked.
 			webView.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
 		} else {

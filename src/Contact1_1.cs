@@ -54,11 +54,9 @@ public class Contact1_1 : MonoBehaviour
             HelpButten.SetActive(true);
             RetHelpButten.SetActive(false);
         }
-        //---
-        Help[0].SetActive(false);
-        Help[1].SetActive(false);
-        RetHelp[0].SetActive(false);
-        RetHelp[1].SetActive(false);
+        //--- 접힌 상태로
+        iCount = 0;
+        butten_size();
     }
 
     //--- 문의사항 답변X

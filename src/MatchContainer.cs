@@ -699,13 +699,12 @@ public class MatchContainer : MonoBehaviour,
 
     /// <summary>
     /// The coroutine reads firstBlock and secondBlock at its first step. That runs synchronously
-    /// inside StartCoroutine, before these fields are cleared, so the order here matters.
+    /// inside StartCoroutine, before these fields are cleared, so the order here matters. A drag
+    /// while the board is stopped is dropped, and its blocks are cleared all the same.
     /// </summary>
     private void DragComplete()
     {
-        if (mState == State.Stop) return;
-
-        StartCoroutine(DragComplete_C());
+        if (mState != State.Stop) StartCoroutine(DragComplete_C());
         firstBlock = null;
         secondBlock = null;
     }
@@ -1338,6 +1337,7 @@ public class MatchContainer : MonoBehaviour,
             PlaySoundDestroyUltimate();
             yield return new WaitForSeconds(0.1f);
         }
+        matchList.Clear();
         yield return new WaitForSeconds(0.3f);
         ContainerStop(false);
     }
@@ -1384,6 +1384,7 @@ public class MatchContainer : MonoBehaviour,
                 yield return new WaitForSeconds(0.1f);
             }
         }
+        matchList.Clear();
         yield return new WaitForSeconds(0.3f);
         ContainerStop(false);
     }
@@ -1418,6 +1419,7 @@ public class MatchContainer : MonoBehaviour,
                 yield return new WaitForSeconds(0.1f);
             }
         }
+        matchList.Clear();
         yield return new WaitForSeconds(0.3f);
         ContainerStop(false);
     }
@@ -1439,6 +1441,7 @@ public class MatchContainer : MonoBehaviour,
                 yield return new WaitForSeconds(0.1f);
             }
         }
+        matchList.Clear();      // what the swap's isMatch calls added is gone with the rest
         yield return new WaitForSeconds(0.3f);
         ContainerStop(false);
     }

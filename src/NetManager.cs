@@ -219,11 +219,11 @@ public class NetManager : UserInfo, WebSocketUnityDelegate
 	{
 		int jCount;
 		byte[] pEUCKR = new byte[100];
-		byte[] pUtf8 = new byte[200];
+		byte[] pUtf8 = new byte[System.Text.Encoding.UTF8.GetByteCount(in_Name) + System.Text.Encoding.UTF8.GetByteCount(in_Type)];
 
 		pEUCKR = System.Text.Encoding.UTF8.GetBytes(in_Name);
 		System.Buffer.BlockCopy(pEUCKR, 0, pUtf8, 0, pEUCKR.Length);
-		jCount = pEUCKR.Length - 1;
+		jCount = pEUCKR.Length;
 
 		pEUCKR = System.Text.Encoding.UTF8.GetBytes(in_Type);
 		System.Buffer.BlockCopy(pEUCKR, 0, pUtf8, jCount, pEUCKR.Length);
@@ -754,9 +754,9 @@ public class NetManager : UserInfo, WebSocketUnityDelegate
  
 					if(bCount == 0)
 					{
-						for(jCount = 0; jCount < m_Ranking_Info2.Length; jCount++)
+						for(jCount = 0; jCount < m_Ranking_Info1.Length; jCount++)
 						{
-							m_Ranking_Info2[jCount].Socre = 0;
+							m_Ranking_Info1[jCount].Socre = 0;
 						}
 					}
 
@@ -1084,6 +1084,7 @@ public class NetManager : UserInfo, WebSocketUnityDelegate
 						}
 						catch(Exception)
 						{
+							break;	// not saved: no gallery scan and no SaveOk
 						}
 
 						//여기서부터 갤러리에 저장하는 코드
